@@ -53,7 +53,7 @@ namespace UnityEngine
             frame++;
             Time.deltaTime = Time.timeScale / 60f;
             Time.now += Time.deltaTime;
-            foreach (GameObject o in objects.Where(o => !o.started).ToArray())
+            foreach (GameObject o in objects.Where(o => !o.started && !doomed.Contains(o)).ToArray())
             {
                 o.started = true;
                 Send(o, "Start");
