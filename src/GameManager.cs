@@ -108,9 +108,9 @@ public class GameManager : MonoBehaviour
 
         audi = GetComponent<AudioSource>();
         Audio = ReadWriteSaveManager.Instance.GetData("audio", true, false);
+        audi.clip = songMenu;
         if (Audio)
         {
-            audi.clip = songMenu;
             audi.Play();
             audioSprite.sprite = audioSpriteOn;
         }
@@ -282,10 +282,10 @@ public class GameManager : MonoBehaviour
     public void StartGame()
     {
         DisplayTitleScreen(false);
+        audi.Stop();
+        audi.clip = songGame;
         if (Audio)
         {
-            audi.Stop();
-            audi.clip = songGame;
             audi.Play();
         }
         // Spawning starts only after the zoom to size 5 finishes, in GameZoomDone.
@@ -327,11 +327,14 @@ public class GameManager : MonoBehaviour
     {
         yield return new WaitForSeconds(t);
         Menu = true;
-        if (Audio && !splash)
+        if (!splash)
         {
             audi.Stop();
             audi.clip = songMenu;
-            audi.Play();
+            if (Audio)
+            {
+                audi.Play();
+            }
         }
         player.BackToStandby();
         ResetValues();
