@@ -57,10 +57,7 @@ public class Player : MonoBehaviour
             {
                 for (int i = 0; i < touchCount; i++)
                 {
-                    Touch touch;
-                    touch = Input.GetTouch(i);
-
-                    Shoot(touch.position, "normal");
+                    Shoot(Input.GetTouch(i).position, "normal");
                 }
             }
             else
@@ -90,11 +87,11 @@ public class Player : MonoBehaviour
                     {
                         // The spawn offset adds the player's z to z before dividing, so z ends up
                         // at z + z / 2 (big) or z + z / 3 (normal).
-                        b = Instantiate(bulletBig, transform.position + new Vector3(shootDistance.x, shootDistance.y, transform.position.z) / 2f, Quaternion.identity) as GameObject;
+                        b = Instantiate(bulletBig, transform.position + new Vector3(shootDistance.x, shootDistance.y, transform.position.z) / 2f, Quaternion.identity);
                     }
                     else
                     {
-                        b = Instantiate(bullet, transform.position + new Vector3(shootDistance.x, shootDistance.y, transform.position.z) / 3f, Quaternion.identity) as GameObject;
+                        b = Instantiate(bullet, transform.position + new Vector3(shootDistance.x, shootDistance.y, transform.position.z) / 3f, Quaternion.identity);
                     }
                     b.GetComponent<Bullet>().SetDirection(shootDistance);
 
