@@ -131,11 +131,11 @@ public class GameManager : MonoBehaviour
 
     #region Utilities
 
-    public void ScreenShake(float mag, float tough, float fadeIn, float fadeOut)
+    public void ScreenShake(float mag, float roughness, float fadeIn, float fadeOut)
     {
         if (ReadWriteSaveManager.Instance.GetData("options_shake", true, false))
         {
-            CameraShaker.Instance.ShakeOnce(mag, tough, fadeIn, fadeOut);
+            CameraShaker.Instance.ShakeOnce(mag, roughness, fadeIn, fadeOut);
         }
     }
 
