@@ -222,7 +222,7 @@ public class GameManager : MonoBehaviour
         {
             r = -1;
         }
-        // After about four speed-ups (1 + 4 * 0.02 = 1.08 > 1.04) big ships appear, and after
+        // After three speed-ups (1 + 3 * 0.02 = 1.06 > 1.04) big ships appear, and after
         // seven (1.14 > 1.12) exploding ones too. Random.Range(0, 50) returns 0 to 49, so big
         // ships take 4 of 50 rolls.
         if (WaveSpeed > 1.12)
