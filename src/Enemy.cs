@@ -42,7 +42,7 @@ public class Enemy : MonoBehaviour
         {
             // Speed is re-rolled every frame between speedMin and speedMax and scaled by the
             // shared WaveSpeed, so ships jitter but speed up as waves progress.
-            transform.position = Vector2.MoveTowards(transform.position, new Vector3(0, 0, 0), Random.Range(speedMin, speedMax) * GameManager.Instance.WaveSpeed * Time.deltaTime);
+            transform.position = Vector2.MoveTowards(transform.position, Vector3.zero, Random.Range(speedMin, speedMax) * GameManager.Instance.WaveSpeed * Time.deltaTime);
         }
 
         // Lower ships draw on top; for example y = 2 gives order 19800 and y = -2 gives 20200.

@@ -158,7 +158,7 @@ public class GameManager : MonoBehaviour
         Score = 0;
         WaveSpeed = 1f;
         scoreText.text = "SCORE: 0";
-        Instantiate(destroyAll, new Vector3(0f, 0f, 0f), Quaternion.identity);
+        Instantiate(destroyAll, Vector3.zero, Quaternion.identity);
         hiScoreText.text = "HiScore: " + ReadWriteSaveManager.Instance.GetData("hiscore", 0, false);
 
         SpawnTime[0] = 1f;
@@ -451,7 +451,7 @@ public class GameManager : MonoBehaviour
         // and input stay stopped during the return.
         PauseGame();
         Menu = true;
-        Instantiate(destroyAll, new Vector3(0f, 0f, 0f), Quaternion.identity);
+        Instantiate(destroyAll, Vector3.zero, Quaternion.identity);
         DisplayGameScreen(false);
         StartCoroutine(BackToMenu(0.25f, false));
     }

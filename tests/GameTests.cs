@@ -62,7 +62,7 @@ public class GameTests
         Assert.Equal(("songMenu", "playing"), (Music.clip.name, Music.state));
         Assert.Equal("audioOn", Find<Image>("AudioIcon").sprite.name);
         Assert.Equal(new float[] { 1, 3, 5, 9, 8, 5 }, Gm.SpawnTime);
-        GameObject copy = Object.Instantiate(Gm.gameObject, new Vector3(0, 0, 0), Quaternion.identity);
+        GameObject copy = Object.Instantiate(Gm.gameObject, Vector3.zero, Quaternion.identity);
         Engine.Frame();
         Assert.False(copy);
         Assert.True(Gm);
