@@ -25,7 +25,7 @@ public class Bullet : MonoBehaviour
         StartCoroutine(DestroySelf());
         // Random.Range with int bounds excludes the upper bound, so any index from 0 to Count - 1
         // can be picked; an empty list throws here.
-        sr.sprite = musicNotes[(Random.Range(0, musicNotes.Count))];
+        sr.sprite = musicNotes[Random.Range(0, musicNotes.Count)];
     }
 
     void Update()

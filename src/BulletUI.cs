@@ -16,7 +16,7 @@ public class BulletUI : MonoBehaviour
     {
         im = GetComponent<Image>();
         StartCoroutine(DestroySelf());
-        im.sprite = musicNotes[(Random.Range(0, musicNotes.Count))];
+        im.sprite = musicNotes[Random.Range(0, musicNotes.Count)];
     }
 
     void FixedUpdate()
